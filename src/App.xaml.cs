@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace ViSTATION
+{
+    public partial class App : Application
+    {
+    }
+}

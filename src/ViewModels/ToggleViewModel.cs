@@ -1,0 +1,46 @@
+using System.ComponentModel;
+using ViSTATION.Preference;
+
+namespace ViSTATION.ViewModels
+{
+    public class ToggleViewModel : INotifyPropertyChanged
+    {
+        private bool _remoteAccess;
+        private bool _cloudBar;
+        public bool RemoteAccess
+        {
+            get => Preferences.development.GetEnableRemoteAccess();
+            set
+            {
+                if (RemoteAccess != value)
+                {
+                    _remoteAccess = value;
+                    OnPropertyChanged(nameof(RemoteAccess));
+                    Preferences.development.SetEnableRemoteAccess(_remoteAccess);
+                    Preference.Preferences.Save();
+                }
+            }
+        }
+        public bool CloudBar
+        {
+            get => Preferences.development.GetShowUseCloudBar();
+            set
+            {
+                if (CloudBar != value)
+                {
+                    _cloudBar = value;
+                    OnPropertyChanged(nameof(CloudBar));
+                    Preferences.development.SetShowUseCloudBar(_cloudBar);
+                    Preference.Preferences.Save();
+                }
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected virtual void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}
