@@ -15,7 +15,7 @@ namespace ViSTATION
         /// Captured once when the control is created, so a later change of current station is not
         /// reflected here.
         /// </summary>
-        private ViStationData viStationData = Preferences.CurrentVistation.Get();
+        private ViStationData viStationData = Preferences.CurrentVistation.get();
 
         public DialogResetRemoteAccess()
         {
@@ -38,7 +38,7 @@ namespace ViSTATION
         {
             // Reset acts on the current station at click time, then Save writes the settings so
             // the reset is persisted.
-            Preferences.CurrentVistation.Get().RemoteAccess.Reset();
+            Preferences.CurrentVistation.get().RemoteAccess.Reset();
             Preferences.Save();
             Window.GetWindow(this).Close();
         }

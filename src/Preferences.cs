@@ -71,7 +71,7 @@ namespace ViSTATION
                 decryptedCurrentVistation = decryptedViStationList[0];
             }
 
-            public static ViStationData Get()
+            public static ViStationData get()
             {
                 return decryptedCurrentVistation;
             }

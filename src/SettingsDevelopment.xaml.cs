@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using ViSTATION.DevToolbar;
 using ViSTATION.Preference;
 using ViSTATION.View.UserControls;
 using ViSTATION.ViewModels;

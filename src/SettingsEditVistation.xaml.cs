@@ -17,7 +17,6 @@ using ViSTATION.Util.ConvertImage;
 using ViSTATION.Util.http;
 using ViSTATION.Util.local;
 using ViSTATION.View.Dialogs;
-using ViSTATION.Warnings;
 
 namespace ViSTATION
 {

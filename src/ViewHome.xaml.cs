@@ -304,12 +304,12 @@ namespace ViSTATION
 
                     break;
 
-                case VerifyIsVistation.Result.NoResponse:
-                case VerifyIsVistation.Result.Error:
+                case VerifyIsVistation.Result.NotAvailable:
+                case VerifyIsVistation.Result.NoViSTATION:
                     {
-                        // When the local station is unreachable, remote access is tried. The
-                        // welcome page is shown only if remote access isn't configured or is
-                        // disabled.
+                        // When the local station is unreachable or the answer is not a station,
+                        // remote access is tried. The welcome page is shown only if remote
+                        // access isn't configured or is disabled.
                         bool remoteAccess = await RunRemoteAccessUrl();
                         if (remoteAccess == false)
                         {

@@ -35,9 +35,9 @@ namespace ViSTATION.Components
 
         {
 
-            // Assumes the event source is a CustomProject whose id label holds a boxed int;
-            // anything else throws.
-            int id = (int)(e.Source as CustomProject).id.Content;
+            // The sender is the Border that wraps each CustomProject in the item template; its id
+            // label holds a boxed int.
+            int id = (int)((sender as Border).Child as CustomProject).id.Content;
 
             if(mainWindow != null)
 

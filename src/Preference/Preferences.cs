@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Text;
-using ViSTATION.Commands;
 using ViSTATION.ViewModels;
 using System.Xml.Serialization;
 using System.Security.Cryptography;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using ViSTATION.Commands;
 using System.Xml.Serialization;
 
 namespace ViSTATION.Preference

@@ -1,4 +1,3 @@
-using ViSTATION.Commands;
 using System.Xml.Serialization;
 
 namespace ViSTATION.Preference

@@ -17,7 +17,7 @@ namespace ViSTATION.ViewModels
                     _remoteAccess = value;
                     OnPropertyChanged(nameof(RemoteAccess));
                     Preferences.development.SetEnableRemoteAccess(_remoteAccess);
-                    Preference.Preferences.Save();
+                    Preferences.Save();
                 }
             }
         }
@@ -31,7 +31,7 @@ namespace ViSTATION.ViewModels
                     _cloudBar = value;
                     OnPropertyChanged(nameof(CloudBar));
                     Preferences.development.SetShowUseCloudBar(_cloudBar);
-                    Preference.Preferences.Save();
+                    Preferences.Save();
                 }
             }
         }

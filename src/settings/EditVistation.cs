@@ -4,15 +4,11 @@ using System.Windows.Controls;
 
 using Newtonsoft.Json;
 using ViSTATION.View;
-using ViSTATION.View.Settings.Vistation;
 using ViSTATION.View.Dialogs;
 using System.Reflection.Emit;
 using ViSTATION.Preference;
 
-using ViSTATION.Util.Log;
-using ViSTATION.ViConnect;
 using System.Web.UI;
-using BRANELIX_ViSTATION;
 
 namespace ViSTATION.settings
 

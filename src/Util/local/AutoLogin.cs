@@ -2,7 +2,7 @@ using System;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using ViSTATION.Util.http;
-using static ViSTATION.Util.Utils;
+using static ViSTATION.Utils;
 using System.Web;
 using ViSTATION.Preference;
 

@@ -12,7 +12,7 @@ namespace ViSTATION.View.UserControls
     {
         public event EventHandler RefreshRequested;
 
-        private bool use_cloud = Preference.Preferences.development.GetAlwaysUseCloud();
+        private bool use_cloud = Preferences.development.GetAlwaysUseCloud();
         public DevBar()
         {
             InitializeComponent();
@@ -27,8 +27,8 @@ namespace ViSTATION.View.UserControls
         {
             String[] arrListStr = sender.ToString().Split(':');
             Boolean _use_cloud = Convert.ToBoolean(arrListStr[2]);
-            Preference.Preferences.development.SetAlwaysUseCloud(_use_cloud);
-            Preference.Preferences.Save();
+            Preferences.development.SetAlwaysUseCloud(_use_cloud);
+            Preferences.Save();
             RefreshRequested?.Invoke(this, EventArgs.Empty);
         }
     }

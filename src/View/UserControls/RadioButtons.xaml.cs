@@ -12,7 +12,7 @@ namespace ViSTATION.View.UserControls
     /// </summary>
     public partial class RadioButtons : UserControl
     {
-        private Preference.PreferencesDevelopment preferencesDevelopment = Preference.Preferences.development;
+        private Preference.PreferencesDevelopment preferencesDevelopment = Preferences.development;
 
         public RadioButtons()
         {

@@ -9,7 +9,7 @@ namespace ViSTATION.View.UserControls
     /// 
     public partial class RoundedCornerImage : UserControl
     {
-        private Preference.ViStationData viStationData = Preference.Preferences.Edit_Active == true ? Preference.Preferences.CurrentVistation.get() : new Preference.ViStationData();
+        private Preference.ViStationData viStationData = Preferences.Edit_Active == true ? Preferences.CurrentVistation.get() : new Preference.ViStationData();
         public RoundedCornerImage()
         {
             InitializeComponent();
