@@ -277,10 +277,16 @@ namespace ViSTATION
 
         /// <summary>
         /// Picks the smallest unused id, rescanning from the start after every hit. Example: ids 0,
-        /// 1, 3 produce 2.
+        /// 1, 3 produce 2. A station that is already in the list is only saved.
         /// </summary>
         public static void addViStation(ViStationData input)
         {
+            if (decryptedViStationList.Contains(input))
+            {
+                Save();
+                return;
+            }
+
             int id = 0;
             bool found;
             do

@@ -838,7 +838,7 @@ namespace ViSTATION
             viStationData.Login.User = user.Text;
             viStationData.Login.Password = passwordBox.Password;
 
-            // On a new entry, each call adds the entry again.
+            // A new entry enters the list on the first call; later calls only save it.
             if (!Preferences.Edit_Active)
             {
                 Preferences.addViStation(viStationData);

@@ -196,6 +196,8 @@ namespace ViSTATION
         {
             try
             {
+                this.errorTitle = title;
+                this.errorText = message;
                 // When the error page is already shown, it goes loading page then error page so
                 // DOMContentLoaded runs again and refills the texts.
                 if (webView.Source != null && webView.Source.AbsoluteUri.Contains("page_not_found.htm"))
@@ -206,8 +208,6 @@ namespace ViSTATION
                 }
                 else
                 {
-                    this.errorTitle = title;
-                    this.errorText = message;
                     webView.Source = new Uri(PageNotFound_htm);
 
                 }
