@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using ViSTATION;
 using ViSTATION.Preference;
 using Xunit;
 
@@ -27,6 +26,8 @@ namespace ViSTATION.Tests
             Preferences.filePath = preferencesFile;
             Preferences.Settings = new Preferences.StructSettings();
             Preferences.development = new PreferencesDevelopment();
+            // The developer flags also live in a process-wide store that Load reads for a new file.
+            Preferences.development.Save();
             Preferences.preferencesSettings = new PreferencesSettings();
         }
 
