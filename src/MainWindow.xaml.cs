@@ -54,6 +54,7 @@ namespace ViSTATION
                 Preferences.SavePreferencesXML();
             }
 
+            Preferences.Load();
             if (Preferences.preferencesSettings.GetDarkMode())
             {
                 // EnsureHandle creates the native handle without showing the window, so the
@@ -64,7 +65,6 @@ namespace ViSTATION
                 DwmSetWindowAttribute(handle, DWWMA_CAPTION_COLOR, captionColor, 4);
             }
 
-            Preferences.Load();
             InitializeWebView2Language();
             // SetLanguage calls UpdateSystemTrayLanguage, which reads
             // notifyIcon.ContextMenuStrip.Items[0], so this call must stay before it.
@@ -199,10 +199,11 @@ namespace ViSTATION
             _deactivatedTime = DateTime.Now;
             Debug.Print("OnDeactivated: " + WindowState.ToString());
 
-            // Message boxes steal focus; while one is shown, the docked window must not minimise.
+            // Message boxes and owned dialogs steal focus; while one is shown, the docked window
+            // must not minimise.
             if (!WindowsSizeChangedListenerEnabled
                 || Preferences.RunAppAs != Preferences.RunAs.TaskbarDocked
-                || MsgBox.isShown)
+                || MsgBox.isShown || OwnedWindows.Count > 0)
             {
                 return;
             }

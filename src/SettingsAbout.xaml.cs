@@ -24,8 +24,11 @@ namespace ViSTATION
 
         private void Button_back_Click(object sender, RoutedEventArgs e)
         {
-            Settings s = new Settings();
-            this.AboutContent.Content = s;
+            var mainWindow = Application.Current.MainWindow as MainWindow;
+            if (mainWindow != null)
+            {
+                mainWindow.LoadView(MainWindow.Menu.Settings);
+            }
         }
 
         private void privacyClick(object sender, RoutedEventArgs e)

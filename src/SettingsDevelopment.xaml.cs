@@ -92,10 +92,11 @@ namespace ViSTATION {
         }
 
         private void Button_back_Click(object sender, RoutedEventArgs e) {
-            Settings settings = new Settings();
-            // Replaces this control's own content with the settings page instead of navigating the
-            // main window.
-            this.DevelopmentContent.Content = settings;
+            var mainWindow = Application.Current.MainWindow as MainWindow;
+            if (mainWindow != null)
+            {
+                mainWindow.LoadView(MainWindow.Menu.Settings);
+            }
         }
     }
 }

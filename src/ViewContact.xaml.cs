@@ -54,8 +54,11 @@ namespace ViSTATION
 
         private void Button_back_Click(object sender, RoutedEventArgs e)
         {
-            Settings settings = new Settings();
-            this.ContactContent.Content = settings;
+            var mainWindow = Application.Current.MainWindow as MainWindow;
+            if (mainWindow != null)
+            {
+                mainWindow.LoadView(MainWindow.Menu.Settings);
+            }
         }
 
         
