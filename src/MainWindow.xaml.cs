@@ -455,7 +455,7 @@ namespace ViSTATION
             imageInfoRed.Visibility = settingsSelected ? Visibility.Visible : Visibility.Hidden;
             imageInfoGray.Visibility = settingsSelected ? Visibility.Hidden : Visibility.Visible;
 
-            ViewSettings.Scanning = false;
+            SettingsEditVistation.Scanning = false;
 
             switch (CurrentMenu)
             {

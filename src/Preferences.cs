@@ -37,7 +37,7 @@ namespace ViSTATION
         public static StructSettings Settings = new StructSettings();
 
         //file path for preferences
-        public static string filePath = "Preferences.xml";
+        public static string filePath = Utils.BaseDir + "/Preferences.xml";
 
         public static PreferencesDevelopment development = new PreferencesDevelopment();
         public static PreferencesSettings preferencesSettings = new PreferencesSettings();
@@ -100,16 +100,16 @@ namespace ViSTATION
             }
 
             /// <summary>
-            /// The loop body returns on its first pass, so it removes one match at most. The
-            /// survivor at index 0 is renumbered to 0 and becomes current. Example: with ids 0 and
-            /// 1, deleting 0 leaves the former 1 as id 0.
+            /// The loop body returns on its first pass, so it removes the current station object
+            /// at most once; a new entry that is not in the list removes nothing. The survivor at
+            /// index 0 is renumbered to 0 and becomes current. Example: with ids 0 and 1, deleting
+            /// 0 leaves the former 1 as id 0.
             /// </summary>
             public static void delete()
             {
                 for (int i = 0; i < decryptedViStationList.Count(); i++)
                 {
-                    ViStationData v = decryptedViStationList.FirstOrDefault(p => p.ID == decryptedCurrentVistation.ID);
-                    decryptedViStationList.Remove(v);
+                    decryptedViStationList.Remove(decryptedCurrentVistation);
                     decryptedViStationList[0].ID = 0;
                     decryptedCurrentVistation = decryptedViStationList[0];
                     Save();

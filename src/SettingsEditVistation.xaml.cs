@@ -371,7 +371,8 @@ namespace ViSTATION
                             dynamic viStationdata = JsonConvert.DeserializeObject(viStationdataJson);
                             viStationData.Info.ProjectName = viStationdata.name;
                             // The image source is taken only together with base64. Without base64,
-                            // both are cleared, so the source and the picture never disagree.
+                            // both go back to the default picture, so the source and the picture
+                            // never disagree.
                             if (viStationdata.base64 != null)
                             {
                                 viStationData.Info.ProjectImgSrc = viStationdata.image;
@@ -380,8 +381,8 @@ namespace ViSTATION
                             }
                             else
                             {
-                                viStationData.Info.ProjectImgSrc = "";
-                                viStationData.Info.ProjectImgBase64 = "";
+                                viStationData.Info.ProjectImgSrc = "../Resources/default_vistation_image.jpg";
+                                viStationData.Info.ProjectImgBase64 = "../Resources/default_vistation_image.jpg";
                             }
 
                             new Window
@@ -524,8 +525,8 @@ namespace ViSTATION
                             }
                             else
                             {
-                                viStationData.Info.ProjectImgSrc = "";
-                                viStationData.Info.ProjectImgBase64 = "";
+                                viStationData.Info.ProjectImgSrc = "../Resources/default_vistation_image.jpg";
+                                viStationData.Info.ProjectImgBase64 = "../Resources/default_vistation_image.jpg";
                             }
                         } catch(Exception ex) {
                             Console.WriteLine(ex.Message);
@@ -604,7 +605,6 @@ namespace ViSTATION
                 Button_Search.IsEnabled = true;
                 progressBar_Search.Margin = new Thickness(0);
                 DeactivateSearchMode();
-                ListViewScanResults.Visibility = Visibility.Collapsed;
             }
         }
 

@@ -54,6 +54,12 @@ namespace ViSTATION.Tests
             Assert.Same(first, Preferences.getVistationList().Single());
             Assert.Equal(0, first.ID);
             Assert.Same(first, Preferences.CurrentVistation.get());
+
+            // Delete on the add-station screen: the new entry isn't listed, so no saved one goes.
+            Preferences.addViStation(new ViStationData());
+            Preferences.CurrentVistation.set(new ViStationData());
+            Preferences.CurrentVistation.delete();
+            Assert.Equal(2, Preferences.getVistationList().Count);
         }
 
         [Fact]
