@@ -23,6 +23,8 @@ namespace ViSTATION {
             };
 
             cloudToggle.IsChecked = Preferences.development.GetAlwaysUseCloud();
+            RemoteToggle.IsToggled = ViewModel.RemoteAccess;
+            BarToggle.IsToggled = ViewModel.CloudBar;
 
             // Bindings in the XAML resolve against the station data, not the toggle view model.
             this.DataContext = viStationData;
@@ -87,7 +89,9 @@ namespace ViSTATION {
                 }
             }
 
-            // Saves preferences on every keystroke, whether or not the text was rewritten.
+            // Stores the address for the Custom ("Local") cloud server and saves preferences on
+            // every keystroke, whether or not the text was rewritten.
+            preferencesDevelopment.SetCustomCloudUrl(url.Text);
             Preferences.Save();
         }
 
