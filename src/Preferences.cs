@@ -323,8 +323,9 @@ namespace ViSTATION
 
             ReadWriteData.WriteXml(preferences, filePath);
             // Reloading from disk replaces the in-memory list, so ObservableCollection instances
-            // held elsewhere stop receiving updates.
+            // held elsewhere stop receiving updates; the current station is taken from the new list.
             setVistationList(ReadWriteData.ReadXml(filePath).ViStationList);
+            CurrentVistation.initialize(decryptedCurrentVistation.ID);
         }
 
         public static void SaveSettingsDevelopment()

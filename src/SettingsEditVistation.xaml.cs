@@ -63,6 +63,11 @@ namespace ViSTATION
         /// </summary>
         public static Boolean Scanning = false;
 
+        /// <summary>
+        /// Counts the searches started; a scan whose number is no longer the latest stops.
+        /// </summary>
+        private static int ScanNumber = 0;
+
         public SettingsEditVistation()
         {
             Initialize();
@@ -264,10 +269,13 @@ namespace ViSTATION
         {
             var ipAddresses = Utils.GetLocalIPAddress();
 
-            // With no local address there is nothing to scan, so the bar is shown as full.
+            // With no local address there is nothing to scan, so the bar is shown as full and
+            // the search ends.
             if (ipAddresses == null || ipAddresses.Length == 0)
             {
                 progressBar_Search.Value = 255;
+                Scanning = false;
+                Button_Search.IsEnabled = true;
                 return;
             }
             
@@ -283,6 +291,7 @@ namespace ViSTATION
                     prefixList.Add(prefix);
             }
 
+            int scanNumber = ++ScanNumber;
             Task.Run(() =>
             {
                 Scanning = true;
@@ -294,7 +303,7 @@ namespace ViSTATION
                 {
                     try
                     {
-                        if (Scanning == false)
+                        if (Scanning == false || scanNumber != ScanNumber)
                         {
                             break;
                         }
@@ -324,6 +333,12 @@ namespace ViSTATION
                         System.Threading.Thread.Sleep(10);
                     }
                     catch{} //Do nothing
+                }
+
+                // A newer search owns the list, the Search button and the flag now.
+                if (scanNumber != ScanNumber)
+                {
+                    return "Replaced by a newer search";
                 }
                 
                 // Re-enables Search whether the loop ran to the end or was stopped through
@@ -444,9 +459,11 @@ namespace ViSTATION
                     break;
                 default:
                     Console.WriteLine(url.Text + " is not a ViStation");
-                    // reset clears the whole entry, so the typed URL is written back afterwards.
-                    // The placeholder name then marks the entry as not being a ViSTATION.
-                    viStationData.reset();
+                    // Only the device's network and project data are cleared, so the typed URL is
+                    // written back afterwards; the login and remote access data stay. The
+                    // placeholder name then marks the entry as not being a ViSTATION.
+                    viStationData.Network = new ViStationData.NetworkData();
+                    viStationData.Info = new ViStationData.InfoData();
                     viStationData.Network.URL = url.Text;
                     viStationData.Info.ProjectName = ViStationData.NAME_NO_VISTATION;
                     Preferences.Save();
@@ -556,7 +573,8 @@ namespace ViSTATION
                     break;
                 default:
                     Console.WriteLine(url.Text + " is not a ViStation");
-                    viStationData.reset();
+                    viStationData.Network = new ViStationData.NetworkData();
+                    viStationData.Info = new ViStationData.InfoData();
                     viStationData.Network.URL = url.Text;
                     viStationData.Info.ProjectName = ViStationData.NAME_NO_VISTATION;
                     Preferences.Save();

@@ -73,10 +73,17 @@ namespace ViSTATION.Tests
 
             Preferences.SavePreferencesXML();
             string file = File.ReadAllText(preferencesFile);
+            // Saving encrypts only what is written; the station in use keeps its plain values.
+            Assert.Equal("my-password", station.Login.Password);
+            Assert.Equal("my-token", station.RemoteAccess.Token);
+            // A change to the current station after a save reaches the next save.
+            Preferences.CurrentVistation.setsettings("http://127.0.0.1:8081", "user", "my-password");
+            Preferences.SavePreferencesXML();
             Preferences.Load();
 
             Assert.DoesNotContain("my-", file);
             station = Preferences.CurrentVistation.get();
+            Assert.Equal("http://127.0.0.1:8081", station.Network.URL);
             Assert.Equal("my-password", station.Login.Password);
             Assert.Equal("my-login-key", station.Login.LoginKey);
             Assert.Equal("my-token", station.RemoteAccess.Token);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.IO;
 using System.Text;
+using Newtonsoft.Json;
 using ViSTATION.ViewModels;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
@@ -64,20 +65,23 @@ namespace ViSTATION.Preference
         }
 
         /// <summary>
-        /// Not idempotent: calling it twice encrypts the values twice, and one Decrypt then leaves
-        /// Base64 ciphertext.
+        /// Returns encrypted copies, so the passed entries keep their plain values and a later
+        /// save encrypts them only once.
         /// </summary>
         public static ObservableCollection<ViStationData> EncryptProperties(ObservableCollection<ViStationData> dataList)
         {
-            foreach (var item in dataList)
+            var encryptedList = new ObservableCollection<ViStationData>();
+            foreach (var entry in dataList)
             {
+                var item = JsonConvert.DeserializeObject<ViStationData>(JsonConvert.SerializeObject(entry));
                 // Throws if Login or RemoteAccess is null; the constructors always set both.
                 item.Login.Password = Encrypt(item.Login.Password);
                 item.Login.LoginKey = Encrypt(item.Login.LoginKey);
                 item.RemoteAccess.Token = Encrypt(item.RemoteAccess.Token);
                 item.RemoteAccess.RefreshToken = Encrypt(item.RemoteAccess.RefreshToken);
+                encryptedList.Add(item);
             }
-            return dataList;
+            return encryptedList;
         }
 
         public static ObservableCollection<ViStationData> DecryptProperties(ObservableCollection<ViStationData> projectList)

@@ -17,7 +17,7 @@ namespace ViSTATION.View.Dialogs
         }
 
         public static readonly DependencyProperty WarnTextProperty =
-            DependencyProperty.Register("WarnText", typeof(string), typeof(CustomDialog),
+            DependencyProperty.Register("WarnText", typeof(string), typeof(WarnDialog),
             new PropertyMetadata(string.Empty));
         public string WarnText
         {
