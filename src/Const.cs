@@ -25,7 +25,7 @@ namespace ViSTATION
             new Contact("de", "Deutschland", "support@company-de.example", "+49 555 0100 01"),
             new Contact("be", "Belgium", "info@company-be.example", "+32 555 0100 02"),
             new Contact("cz", "Czech Republic", "info@company-cz.example", "+420 555 0100 03"),
-            new Contact("si", "Slovakia", "info@company-cz.example", "+420 555 0100 03"),
+            new Contact("sk", "Slovakia", "info@company-cz.example", "+420 555 0100 03"),
             new Contact("dk", "Denmark", "info@company-dk.example", "+45 555 0100 04"),
             new Contact("es", "Spain", "info@company-es.example", "+34 555 0100 05"),
             new Contact("fr", "France", "info@company-fr.example", "+33 555 0100 06"),

@@ -86,9 +86,8 @@ namespace ViSTATION
                 preferencesSettings.SetCountryCode(countryCode);
             }
             else {
-                // FirstOrDefault returns null for a code not in ContactList, and the next line
-                // then throws NullReferenceException.
-                var contact = Const.ContactList.FirstOrDefault(c => c.Id == countryCode);
+                // A code not in ContactList falls back to the first contact, the German one.
+                var contact = Const.ContactList.FirstOrDefault(c => c.Id == countryCode) ?? Const.ContactList[0];
                 preferencesSettings.SetCountryCode(contact.Id);
                 entry.id = contact.Id;
                 entry.name = contact.Name;

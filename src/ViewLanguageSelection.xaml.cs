@@ -30,9 +30,8 @@ namespace ViSTATION
 
             Contact defaultContact = Const.ContactList.FirstOrDefault(c => c.Id == preferencesSettings.GetCountryCode());
             // Selecting here fires ListView_SelectionChanged during construction, which saves the
-            // code again. If no contact matches the saved code, FirstOrDefault returns null and
-            // this line throws.
-            list.SelectedItem= defaultContact.Name;
+            // code again. If no contact matches the saved code, nothing is selected.
+            list.SelectedItem= defaultContact?.Name;
         }
 
         private void doneBtn_Click(object sender, RoutedEventArgs e)

@@ -76,27 +76,30 @@ namespace ViSTATION
 
         private void InitializeRunOptions()
         {
-            if (handlecomboboxRunOptions)
+            comboboxRunOptions.Items.Clear();
+            // The order of these items must match the index switch in
+            // comboboxRunOptions_SelectionChanged.
+            comboboxRunOptions.Items.Add(Utils.ResourceString("windows_system_tray"));
+            comboboxRunOptions.Items.Add(Utils.ResourceString("windows_desktop_app"));
+            comboboxRunOptions.Items.Add(Utils.ResourceString("windows_taskbar_docked"));
+            switch (Preferences.RunAppAs)
             {
-                comboboxRunOptions.Items.Clear();
-                // The order of these items must match the index switch in
-                // comboboxRunOptions_SelectionChanged.
-                comboboxRunOptions.Items.Add(Utils.ResourceString("windows_system_tray"));
-                comboboxRunOptions.Items.Add(Utils.ResourceString("windows_desktop_app"));
-                comboboxRunOptions.Items.Add(Utils.ResourceString("windows_taskbar_docked"));
-                switch (Preferences.RunAppAs)
-                {
-                    case Preferences.RunAs.SystemTray: comboboxRunOptions.SelectedIndex = 0; break;
-                    case Preferences.RunAs.DesktopApp: comboboxRunOptions.SelectedIndex = 1; break;
-                    case Preferences.RunAs.TaskbarDocked: comboboxRunOptions.SelectedIndex = 2; break;
-                }
-                // The checkbox shows the registry state rather than a stored preference.
-                checkboxAutostart.IsChecked = IsAutostartEnabled();
+                case Preferences.RunAs.SystemTray: comboboxRunOptions.SelectedIndex = 0; break;
+                case Preferences.RunAs.DesktopApp: comboboxRunOptions.SelectedIndex = 1; break;
+                case Preferences.RunAs.TaskbarDocked: comboboxRunOptions.SelectedIndex = 2; break;
             }
+            // The checkbox shows the registry state rather than a stored preference.
+            checkboxAutostart.IsChecked = IsAutostartEnabled();
         }
 
         private void comboboxRunOptions_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
+            // While the list is refilled after a language change, its clearing and reselecting
+            // change nothing.
+            if (!handlecomboboxRunOptions)
+            {
+                return;
+            }
             // Any index outside 0 to 2, including -1 when nothing is selected, maps to DesktopApp.
             Preferences.RunAs newRunOption = Preferences.RunAs.DesktopApp;
             switch (comboboxRunOptions.SelectedIndex)
@@ -126,9 +129,11 @@ namespace ViSTATION
             // This is the per-user Run key. The value name is the assembly name and its data is
             // the assembly path. Autostart counts as on only when the stored path equals the
             // current location, so a moved executable reads as off.
-            RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-            Assembly curAssembly = Assembly.GetExecutingAssembly();
-            return (string)rk.GetValue(curAssembly.GetName().Name) == curAssembly.Location;
+            using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+            {
+                Assembly curAssembly = Assembly.GetExecutingAssembly();
+                return (string)rk.GetValue(curAssembly.GetName().Name) == curAssembly.Location;
+            }
         }
 
         private void SetAutostartEnabled(bool enabled)
@@ -137,15 +142,17 @@ namespace ViSTATION
             // value is missing.
             if (enabled != IsAutostartEnabled())
             {
-                RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true);
-                Assembly curAssembly = Assembly.GetExecutingAssembly();
-                if (enabled)
+                using (RegistryKey rk = Registry.CurrentUser.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Run", true))
                 {
-                    rk.SetValue(curAssembly.GetName().Name, curAssembly.Location);
-                }
-                else
-                {
-                    rk.DeleteValue(curAssembly.GetName().Name);
+                    Assembly curAssembly = Assembly.GetExecutingAssembly();
+                    if (enabled)
+                    {
+                        rk.SetValue(curAssembly.GetName().Name, curAssembly.Location);
+                    }
+                    else
+                    {
+                        rk.DeleteValue(curAssembly.GetName().Name);
+                    }
                 }
             }
         }

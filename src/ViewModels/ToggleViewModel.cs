@@ -15,9 +15,9 @@ namespace ViSTATION.ViewModels
                 if (RemoteAccess != value)
                 {
                     _remoteAccess = value;
-                    OnPropertyChanged(nameof(RemoteAccess));
                     Preferences.development.SetEnableRemoteAccess(_remoteAccess);
                     Preferences.Save();
+                    OnPropertyChanged(nameof(RemoteAccess));
                 }
             }
         }
@@ -29,9 +29,9 @@ namespace ViSTATION.ViewModels
                 if (CloudBar != value)
                 {
                     _cloudBar = value;
-                    OnPropertyChanged(nameof(CloudBar));
                     Preferences.development.SetShowUseCloudBar(_cloudBar);
                     Preferences.Save();
+                    OnPropertyChanged(nameof(CloudBar));
                 }
             }
         }
