@@ -224,12 +224,12 @@ namespace ViSTATION {
         /// </summary>
         private static async Task<bool> PostInitRegisterApp(string name, string uniqueId, string metaData, PrivateData _private)
         {
-            // Name and id are not URL-encoded; meta is Base64, whose "+", "/" and "=" are also
-            // sent raw.
+            // Name, id and meta are URL-encoded, so the "+", "/" and "=" of the Base64 meta reach
+            // the station unchanged.
             var query = "?init_register_app=true" +
-                        "&name="+name+
-                        "&id="+uniqueId+"" +
-                        "&meta="+metaData;
+                        "&name="+Uri.EscapeDataString(name)+
+                        "&id="+Uri.EscapeDataString(uniqueId)+"" +
+                        "&meta="+Uri.EscapeDataString(metaData);
             var (success, _, responseJson) = await _private.HttpHandler.SendPOST(query);
             bool isValid = success;
             if (success)

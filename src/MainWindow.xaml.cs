@@ -547,21 +547,25 @@ namespace ViSTATION
                     return;
                 }
 
-                RegistryKey uninstallKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall");
-                if (uninstallKey == null)
+                using (RegistryKey uninstallKey = Registry.CurrentUser.OpenSubKey("Software\\Microsoft\\Windows\\CurrentVersion\\Uninstall"))
                 {
-                    return;
-                }
-
-                foreach (string subKeyName in uninstallKey.GetSubKeyNames())
-                {
-                    // Subkeys are opened writable so SetValue can succeed.
-                    RegistryKey programKey = uninstallKey.OpenSubKey(subKeyName, true);
-                    object displayName = programKey.GetValue("DisplayName");
-                    if (displayName != null && displayName.ToString() == "BRANELIX ViSTATION")
+                    if (uninstallKey == null)
                     {
-                        programKey.SetValue("DisplayIcon", iconPath);
-                        break;
+                        return;
+                    }
+
+                    foreach (string subKeyName in uninstallKey.GetSubKeyNames())
+                    {
+                        // Subkeys are opened writable so SetValue can succeed.
+                        using (RegistryKey programKey = uninstallKey.OpenSubKey(subKeyName, true))
+                        {
+                            object displayName = programKey.GetValue("DisplayName");
+                            if (displayName != null && displayName.ToString() == "BRANELIX ViSTATION")
+                            {
+                                programKey.SetValue("DisplayIcon", iconPath);
+                                break;
+                            }
+                        }
                     }
                 }
             }

@@ -252,7 +252,8 @@ namespace ViSTATION
                     int iEnd = result.IndexOf(tagMAC);
                     if (iEnd < 0)
                         iEnd = result.IndexOf(" -->");
-                    if (iStart >= 0 && iEnd >= 0 && iStart < iEnd)
+                    // A missing tagName leaves iStart below the tag's length.
+                    if (iStart >= tagName.Length && iEnd >= 0 && iStart < iEnd)
                         name = result.Substring(iStart, iEnd - iStart);
 
                     // Find MAC

@@ -34,6 +34,7 @@ namespace ViSTATION
         /// </summary>
         private ViConnectApi mViconnectApi = new ViConnectApi();
         private AutoLogin mAutoLogin = new AutoLogin();
+        private Timer mAutoLoginTimer;
 
         /// <summary>
         /// Starts true so the first local load signs in automatically.
@@ -370,9 +371,9 @@ namespace ViSTATION
                     webView.ExecuteScriptAsync(jsSetPassword);
                     webView.ExecuteScriptAsync(jsScriptOS);
 
-                    // Waits 200 ms before reading the project name and image. The results of these
-                    // scripts are not used here.
-                    Task.Run(async () =>
+                    // Waits 200 ms before reading the project name and image, on the UI thread that
+                    // WebView2 must be called from. The results of these scripts are not used here.
+                    Dispatcher.InvokeAsync(async () =>
                     {
                         await Task.Delay(200);
 
@@ -428,9 +429,12 @@ namespace ViSTATION
                         // Reaching a start page means login succeeded, so auto-login is allowed
                         // again for later loads.
                         mDoAutoLogin = true;
-                        // add event to enable or disable button when page is loaded.
-                        webView.NavigationCompleted += async (s, args) =>
+                        // add event to enable or disable button when page is loaded. It removes
+                        // itself, so each start page adds the button once.
+                        EventHandler<CoreWebView2NavigationCompletedEventArgs> addChangeVistationButton = null;
+                        addChangeVistationButton = async (s, args) =>
                         {
+                            webView.NavigationCompleted -= addChangeVistationButton;
                             if (args.IsSuccess)
                             {
                                 // Waits 500 ms after navigation before adding the change-station
@@ -442,12 +446,13 @@ namespace ViSTATION
                                 await webView.ExecuteScriptAsync(javaScript);
                             }
                         };
+                        webView.NavigationCompleted += addChangeVistationButton;
 
                         if (mLocalNetwork == true)
                         {
                             // A period of -1 makes the timer fire once, 200 ms after the start
-                            // page loads.
-                            new Timer(_ => mAutoLogin.Initialize(), null, 200, -1);
+                            // page loads. The field keeps it from being collected before then.
+                            mAutoLoginTimer = new Timer(_ => mAutoLogin.Initialize(), null, 200, -1);
                         }
                     }
                     else if (url.Contains("logout=true"))

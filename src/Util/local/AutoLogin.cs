@@ -27,6 +27,8 @@ namespace ViSTATION.Util.local
                 catch (Exception ex)
                 {
                     Console.WriteLine($"the error in GetSalt method: {ex}");
+                    // A reply too short for salt and uuid is no salt.
+                    state = false;
                 }
             }
             return (state, salt, uuid);

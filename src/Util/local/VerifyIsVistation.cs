@@ -111,7 +111,8 @@ namespace ViSTATION.Util.local
                 indexStop = html.IndexOf(" -->");
             }
             string name = string.Empty;
-            if (indexStart >= 0 && indexStop >= 0 && indexStart < indexStop)
+            // A missing "<!-- " leaves indexStart below the tag's length.
+            if (indexStart >= "<!-- ".Length && indexStop >= 0 && indexStart < indexStop)
             {
                 name = html.Substring(indexStart, indexStop - indexStart);
             }
@@ -137,7 +138,8 @@ namespace ViSTATION.Util.local
 
         private string GetViStationLoginPhp(string html)
         {
-            int indexStart = html.IndexOf(@"URL=") + "URL=".Length;
+            // Without "URL=" there is no login path, so the loop below reads nothing.
+            int indexStart = html.Contains("URL=") ? html.IndexOf(@"URL=") + "URL=".Length : html.Length;
             StringBuilder loginPhpp = new StringBuilder();
             for (int index = indexStart; index < html.Length; index++)
             {
