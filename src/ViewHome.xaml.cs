@@ -66,9 +66,6 @@ namespace ViSTATION
 
         public ViewHome()
         {
-            MainWindow mainWindow = System.Windows.Application.Current.MainWindow as MainWindow;
-            var isDev = Preferences.development.GetAlwaysUseCloud();
-           
             Initialalize();
         }
 
@@ -333,9 +330,9 @@ namespace ViSTATION
             // sign the user straight back in. It becomes true again once a start page loads.
             if (this.mLocalNetwork == true && this.mDoAutoLogin == true)
             {
-                String url2 = await this.mAutoLogin.Run(url);
-                webView.Source = new Uri(url2);
-                Console.WriteLine("[HOME]: run url:  " + WithoutQuery(url2));
+                String autoLoginUrl = await this.mAutoLogin.Run(url);
+                webView.Source = new Uri(autoLoginUrl);
+                Console.WriteLine("[HOME]: run url:  " + WithoutQuery(autoLoginUrl));
             }
             else
             {
@@ -386,23 +383,23 @@ namespace ViSTATION
                 {
                     ViStationData viStation = Preferences.CurrentVistation.get();
                     string vistationName = "document.getElementById('id_title').innerHTML = " + JsonConvert.SerializeObject(viStation.Info.ProjectName ?? "");
-                    string errorText = "document.getElementById('id_error_title').innerHTML = '" + Utils.ResourceString(this.errorTitle) + "'";
-                    string errorTitle = "document.getElementById('id_error_message').innerHTML = '" + Utils.ResourceString(this.errorText) + "'";
+                    string jsSetErrorTitle = "document.getElementById('id_error_title').innerHTML = '" + Utils.ResourceString(this.errorTitle) + "'";
+                    string jsSetErrorMessage = "document.getElementById('id_error_message').innerHTML = '" + Utils.ResourceString(this.errorText) + "'";
                     string jsSetReload = "document.getElementById('id_button_reload').value = '" + Utils.ResourceString("home_webpage_button_reload") + "'";
                     string jsSetSettings = "document.getElementById('id_button_open_settings').value = '" + Utils.ResourceString("home_webpage_button_settings") + "'";
                     webView.ExecuteScriptAsync(vistationName);
-                    webView.ExecuteScriptAsync(errorText);
-                    webView.ExecuteScriptAsync(errorTitle);
+                    webView.ExecuteScriptAsync(jsSetErrorTitle);
+                    webView.ExecuteScriptAsync(jsSetErrorMessage);
                     webView.ExecuteScriptAsync(jsSetReload);
                     webView.ExecuteScriptAsync(jsSetSettings);
                     this.ShowNavigationBarAsync(true);
                 }
                 else if (url.Contains("page_loading"))
                 {
-                    string projectName = "document.getElementById('id_title').innerHTML = 'ViSTATION'";
-                    string vistationName = "document.getElementById('id_loading_title').innerHTML = 'ViSTATION is loading...'";
-                    webView.ExecuteScriptAsync(projectName);
-                    webView.ExecuteScriptAsync(vistationName);
+                    string jsSetTitle = "document.getElementById('id_title').innerHTML = 'ViSTATION'";
+                    string jsSetLoadingTitle = "document.getElementById('id_loading_title').innerHTML = 'ViSTATION is loading...'";
+                    webView.ExecuteScriptAsync(jsSetTitle);
+                    webView.ExecuteScriptAsync(jsSetLoadingTitle);
                     this.ShowNavigationBarAsync(true);
                 }
                 else if (url.Contains("vistation_offline.htm"))
@@ -450,9 +447,9 @@ namespace ViSTATION
 
                         if (mLocalNetwork == true)
                         {
-                            // A period of -1 makes the timer fire once, 200 ms after the start
+                            // An infinite period makes the timer fire once, 200 ms after the start
                             // page loads. The field keeps it from being collected before then.
-                            mAutoLoginTimer = new Timer(_ => mAutoLogin.Initialize(), null, 200, -1);
+                            mAutoLoginTimer = new Timer(_ => mAutoLogin.Initialize(), null, 200, Timeout.Infinite);
                         }
                     }
                     else if (url.Contains("logout=true"))
@@ -711,7 +708,7 @@ namespace ViSTATION
                     // The user parameter is derived from the secret in the "valid" reply, so it is
                     // only built after the status check passes.
                     String user_password = mAutoLogin.GetRemoteAccessLoginParameter(secret);
-                    String postContent2 = "?app_login_enter=" + cleanedToken + "&user=" + user_password;
+                    String enterPostContent = "?app_login_enter=" + cleanedToken + "&user=" + user_password;
 
                     // initDuration is only logged here; it does not change the delay or the URL.
                     int init_duration = (int)(json != null ? json.initDuration : 0);
@@ -719,7 +716,7 @@ namespace ViSTATION
 
                     // show vistation page
                     Console.WriteLine("runRemoteAccessUrl -> load");
-                    RunVistationLoginUrl(false, urlEnterPhp + postContent2 + "&darkMode=" + Preferences.preferencesSettings.GetDarkMode());
+                    RunVistationLoginUrl(false, urlEnterPhp + enterPostContent + "&darkMode=" + Preferences.preferencesSettings.GetDarkMode());
              
                 }
                 catch (Exception e)
