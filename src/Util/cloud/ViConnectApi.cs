@@ -50,7 +50,7 @@ namespace ViSTATION.Util.cloud
 
 
                     // Get a phone login token
-                    var (tokenSuccess, tokenStatusCode, tokenResponse) = await GetPhoneLoginToken(handler, vistation); ;
+                    var (tokenSuccess, tokenStatusCode, tokenResponse) = await GetPhoneLoginToken(handler, vistation);
                     return tokenSuccess ? tokenResponse : null;
 
                 }
@@ -143,17 +143,17 @@ namespace ViSTATION.Util.cloud
 
                 // The refresh is attempted once; if the phone token request then fails again, null
                 // is returned without retrying.
-                var (success1, token1, refreshToken) = await PostAuthRefreshToken(handler, vistation);
+                var (refreshSuccess, refreshedToken, refreshToken) = await PostAuthRefreshToken(handler, vistation);
 
-                if (success1)
+                if (refreshSuccess)
 
                 {
 
-                    vistation.RemoteAccess.SetRefreshToken(token1, refreshToken);
+                    vistation.RemoteAccess.SetRefreshToken(refreshedToken, refreshToken);
 
                     Preferences.Save();
 
-                    return await LoginResult(success1, token1, refreshToken);
+                    return await LoginResult(refreshSuccess, refreshedToken, refreshToken);
 
                 }
 
@@ -192,9 +192,7 @@ namespace ViSTATION.Util.cloud
             // UserCode produces invalid JSON.
             String json = $"{{\"deviceId\":\"{vistation.RemoteAccess.DeviceId}\", \"userCode\":\"{vistation.RemoteAccess.UserCode}\"}}";
 
-            var (success, statusCode , response) = await httpHandler.SendPOST(api, json);
-
-            return (success, statusCode, response);
+            return await httpHandler.SendPOST(api, json);
 
         }
 

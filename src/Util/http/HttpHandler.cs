@@ -107,7 +107,7 @@ namespace ViSTATION.Util.http
 
                 {
 
-                    requestMessage.Headers.Authorization = new AuthenticationHeaderValue("Bearer", $"{bearerToken}");
+                    requestMessage.Headers.Authorization = new AuthenticationHeaderValue("Bearer", bearerToken);
 
                 }
 

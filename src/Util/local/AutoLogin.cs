@@ -12,9 +12,7 @@ namespace ViSTATION.Util.local
     {
         public async Task<(bool, string, string)> GetSalt(HttpHandler httpHandler)
         {
-            (bool responseState, int statusCode, string responseText) = await httpHandler.SendPOST(@"?get_salt=true");
-            bool state = responseState;
-            string response = responseText;
+            (bool state, int statusCode, string response) = await httpHandler.SendPOST(@"?get_salt=true");
             string salt = "";
             string uuid = "";
             if (state)
