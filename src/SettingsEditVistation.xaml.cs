@@ -375,24 +375,24 @@ namespace ViSTATION
                 case VerifyIsVistation.Result.IsViStation:
                     // The first tuple element reports whether the project info request succeeded,
                     // and the third holds its JSON.
-                    var (projectNameOk, _, viStationdataJson) = await updateNameAndMac(info);
-                    if (projectNameOk)
+                    var (projectInfoOk, _, projectInfoJson) = await updateNameAndMac(info);
+                    if (projectInfoOk)
                     {
                         try
                         {
                             // The JSON is read dynamically for name, image and base64. A missing
                             // or malformed field throws and is caught below, which leaves the
                             // earlier values in place.
-                            dynamic viStationdata = JsonConvert.DeserializeObject(viStationdataJson);
-                            viStationData.Info.ProjectName = viStationdata.name;
+                            dynamic projectInfo = JsonConvert.DeserializeObject(projectInfoJson);
+                            viStationData.Info.ProjectName = projectInfo.name;
                             // The image source is taken only together with base64. Without base64,
                             // both go back to the default picture, so the source and the picture
                             // never disagree.
-                            if (viStationdata.base64 != null)
+                            if (projectInfo.base64 != null)
                             {
-                                viStationData.Info.ProjectImgSrc = viStationdata.image;
+                                viStationData.Info.ProjectImgSrc = projectInfo.image;
                                 viStationData.Info.ProjectImgBase64 =
-                                    viStationdata.base64;
+                                    projectInfo.base64;
                             }
                             else
                             {
@@ -511,8 +511,7 @@ namespace ViSTATION
             var httpHandler = new HttpHandler(viStationData.Network.URL);
             // The request goes to the stored URL, which the callers set to the typed text before
             // calling.
-            var projectInfoResult = await httpHandler.SendPOST("?get_project_info=true");
-            return projectInfoResult;
+            return await httpHandler.SendPOST("?get_project_info=true");
         }
 
         /// <summary>
@@ -527,18 +526,18 @@ namespace ViSTATION
             switch (info.result)
             {
                 case VerifyIsVistation.Result.IsViStation:
-                    var (projectNameOk, _, viStationdataJson) = await updateNameAndMac(info);
-                    if (projectNameOk)
+                    var (projectInfoOk, _, projectInfoJson) = await updateNameAndMac(info);
+                    if (projectInfoOk)
                     {
                         try
                         {
-                            dynamic viStationdata = JsonConvert.DeserializeObject(viStationdataJson);
-                            viStationData.Info.ProjectName = viStationdata.name;
-                            if (viStationdata.base64 != null)
+                            dynamic projectInfo = JsonConvert.DeserializeObject(projectInfoJson);
+                            viStationData.Info.ProjectName = projectInfo.name;
+                            if (projectInfo.base64 != null)
                             {
-                                viStationData.Info.ProjectImgSrc = viStationdata.image;
+                                viStationData.Info.ProjectImgSrc = projectInfo.image;
                                 viStationData.Info.ProjectImgBase64 =
-                                    viStationdata.base64;
+                                    projectInfo.base64;
                             }
                             else
                             {
