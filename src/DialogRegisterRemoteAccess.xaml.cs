@@ -228,7 +228,7 @@ namespace ViSTATION {
             // the station unchanged.
             var query = "?init_register_app=true" +
                         "&name="+Uri.EscapeDataString(name)+
-                        "&id="+Uri.EscapeDataString(uniqueId)+"" +
+                        "&id="+Uri.EscapeDataString(uniqueId)+
                         "&meta="+Uri.EscapeDataString(metaData);
             var (success, _, responseJson) = await _private.HttpHandler.SendPOST(query);
             bool isValid = success;

@@ -29,7 +29,7 @@ namespace ViSTATION
             Edit = 3
         }
 
-        private const int DWWMA_CAPTION_COLOR = 35;
+        private const int DWMWA_CAPTION_COLOR = 35;
 
         [DllImport("DwmApi", EntryPoint = "DwmSetWindowAttribute")]
         private static extern int DwmSetWindowAttribute(IntPtr hwnd, int attr, int[] attrValue, int attrSize);
@@ -62,7 +62,7 @@ namespace ViSTATION
                 IntPtr handle = new WindowInteropHelper(this).EnsureHandle();
                 int[] captionColor = new int[] { 5789784 };
                 // The last argument is the byte size of the single int in captionColor.
-                DwmSetWindowAttribute(handle, DWWMA_CAPTION_COLOR, captionColor, 4);
+                DwmSetWindowAttribute(handle, DWMWA_CAPTION_COLOR, captionColor, sizeof(int));
             }
 
             InitializeWebView2Language();

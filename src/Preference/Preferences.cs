@@ -21,7 +21,7 @@ namespace ViSTATION.Preference
             }
 
             XmlSerializer serializer = new XmlSerializer(typeof(Preferences));
-            Preferences deserializedData = new Preferences();
+            Preferences deserializedData;
 
             using (var reader = new StreamReader(filePath))
             {

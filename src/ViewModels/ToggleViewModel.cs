@@ -5,8 +5,6 @@ namespace ViSTATION.ViewModels
 {
     public class ToggleViewModel : INotifyPropertyChanged
     {
-        private bool _remoteAccess;
-        private bool _cloudBar;
         public bool RemoteAccess
         {
             get => Preferences.development.GetEnableRemoteAccess();
@@ -14,8 +12,7 @@ namespace ViSTATION.ViewModels
             {
                 if (RemoteAccess != value)
                 {
-                    _remoteAccess = value;
-                    Preferences.development.SetEnableRemoteAccess(_remoteAccess);
+                    Preferences.development.SetEnableRemoteAccess(value);
                     Preferences.Save();
                     OnPropertyChanged(nameof(RemoteAccess));
                 }
@@ -28,8 +25,7 @@ namespace ViSTATION.ViewModels
             {
                 if (CloudBar != value)
                 {
-                    _cloudBar = value;
-                    Preferences.development.SetShowUseCloudBar(_cloudBar);
+                    Preferences.development.SetShowUseCloudBar(value);
                     Preferences.Save();
                     OnPropertyChanged(nameof(CloudBar));
                 }
